@@ -95,6 +95,7 @@ namespace RemoteControlPlayer
             while (objSSWs.Count >= 1) System.Threading.Thread.Sleep(playTime * 1000);
             objPresSet.Close();
             objApp.Quit();
+            objApp = null;
         }
         /// <summary>
         /// Returns false when no session is open or the call throws, for example when no slide show

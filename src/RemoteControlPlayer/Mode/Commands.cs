@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Windows;
+using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Meta.Vlc;
 
@@ -31,6 +33,12 @@ namespace RemoteControlPlayer.Mode
         public static DispatcherTimer speedTimer = new DispatcherTimer();
         public static int speedStep = 0;
 
+        /// <summary>
+        /// 整个程序只用一个PPT对象和一个拼接窗口
+        /// </summary>
+        private static OperatePPT operatePPT = new OperatePPT();
+        public static winMenu menu;
+
         static Commands()
         {
             speedTimer.Tick += SpeedTimer_Tick;
@@ -60,6 +68,17 @@ namespace RemoteControlPlayer.Mode
                     case "unsinglecycleplay": result = SetUnRepeat(); break;
                     case "ordercycleplay": result = OrderCyclePlay(); break;
                     case "unordercycleplay": result = UnOrderCyclePlay(); break;
+                    case "playaudio": PlayAudio(int.Parse(args[1])); break;
+                    case "stopaudio": hsServer.audioPlayer.Stop(); break;
+                    case "showimage": ShowImage(int.Parse(args[1])); break;
+                    case "openppt": operatePPT.PPTOpen(hsServer.listPPTs[int.Parse(args[1]) - 1]); break;
+                    case "nextslide": result = operatePPT.NextSlide(); break;
+                    case "previousslide": result = operatePPT.PreviousSlide(); break;
+                    case "closeppt": operatePPT.PPTClose(); break;
+                    case "autoppt": AutoPPT(hsServer.listPPTs[int.Parse(args[1]) - 1], int.Parse(args[2])); break;
+                    case "playall": PlayAll(); break;
+                    case "stopall": StopAll(); break;
+                    case "menu": ShowMenu(); break;
                     default: result = false; break;
                 }
                 return result ? ReturnSuccess : ReturnError;
@@ -181,6 +200,84 @@ namespace RemoteControlPlayer.Mode
             mode = on;
             button.Switch = on ? "y" : "n";
             return true;
+        }
+
+        /// <summary>
+        /// 播放第 index 个音频
+        /// </summary>
+        public static void PlayAudio(int index)
+        {
+            hsServer.audioPlayer.LoadMedia(hsServer.listAudios[index - 1]);
+            hsServer.audioPlayer.Play();
+        }
+
+        /// <summary>
+        /// 在主窗口显示第 index 张图片，停止视频
+        /// </summary>
+        public static void ShowImage(int index)
+        {
+            hsServer.image.Source = new BitmapImage(new Uri(hsServer.listImages[index - 1]));
+            hsServer._vp.Stop();
+            hsServer.gridPlayer.Visibility = Visibility.Collapsed;
+            hsServer.gridImage.Visibility = Visibility.Visible;
+            hsServer.mainWindow.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// 自动播放PPT，每页 playTime 秒。PPTAuto 要等放映结束才返回，所以在后台线程运行
+        /// </summary>
+        public static void AutoPPT(string file, int playTime)
+        {
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    operatePPT.PPTAuto(file, playTime);
+                }
+                catch (Exception)
+                {
+                    //PowerPoint 出错只结束这个线程
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        /// <summary>
+        /// 拼接窗口播放全部视频。窗口加载之前 PlayAll 什么也不做，所以第一次在 Loaded 时播放
+        /// </summary>
+        public static void PlayAll()
+        {
+            if (menu == null)
+            {
+                menu = new winMenu();
+                menu.Loaded += (sender, e) => menu.PlayAll();
+                menu.Closed += (sender, e) => menu = null;
+                menu.Show();
+            }
+            else
+            {
+                menu.Show();
+                menu.PlayAll();
+            }
+        }
+
+        public static void StopAll()
+        {
+            if (menu == null) return;
+            menu.StopAll();
+            menu.Hide();
+        }
+
+        /// <summary>
+        /// 主窗口显示视频目录，停止视频
+        /// </summary>
+        public static void ShowMenu()
+        {
+            hsServer._vp.Stop();
+            hsServer.gridPlayer.Visibility = Visibility.Collapsed;
+            hsServer.gridImage.Visibility = Visibility.Collapsed;
+            hsServer.mainWindow.Visibility = Visibility.Visible;
         }
 
         /// <summary>
