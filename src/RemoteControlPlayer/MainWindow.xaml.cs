@@ -49,6 +49,8 @@ namespace RemoteControlPlayer
             hsServer.btnKT = this.btnKT;
             hsServer.btnSingle = this.btnSingle;
             hsServer.btnOrder = this.btnOrder;
+            //隐藏alt+tab（窗口已有句柄）
+            HideAltTab();
             // The window starts hidden. MouseTimer_Tick changes cursor and controls only while it
             // is visible.
             this.Visibility = Visibility.Hidden;
@@ -86,6 +88,8 @@ namespace RemoteControlPlayer
             else
             {
                 this.tbShow.Visibility = Visibility.Visible;
+                //未注册时打开注册窗口
+                if (new winRegiser().ShowDialog() == true) this.tbShow.Visibility = Visibility.Hidden;
             }
 
             //循环获取本文件目录下的指定文件夹中的所有文件---获取视频文件
