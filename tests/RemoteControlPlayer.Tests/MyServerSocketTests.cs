@@ -1,5 +1,9 @@
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using RemoteControlPlayer.Mode;
 using Xunit;
 
@@ -27,6 +31,16 @@ namespace RemoteControlPlayer.Tests
             NetworkStream stream = client.GetStream();
             stream.ReadTimeout = 5000;
 
+            // 等服务端接受了这个连接再关闭，否则还在队列里的连接会被重置
+            List<TcpClient> clients = (List<TcpClient>)typeof(MyServerSocket)
+                .GetField("clients", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (true)
+            {
+                lock (clients) if (clients.Count == 1) break;
+                Assert.True(watch.ElapsedMilliseconds < 5000, "服务端没有接受连接");
+                Thread.Sleep(10);
+            }
             server.CloseServer();
 
             // 服务端关闭连接后读到 0 字节，新的连接被拒绝
