@@ -705,13 +705,13 @@ namespace QuateDex.ucControl
         }
 
         /// <summary>
-        /// This validation callback has no instance. Any non-empty tag already in the map fails, so
-        /// SetValue throws ArgumentException for it; null and empty always pass.
+        /// This validation callback has no instance, so it passes every string and null; a tag that
+        /// another button already holds is turned to null by CoerceIdTag.
         /// </summary>
         public static bool IsValidIdTag(object value)
         {
             string tag = value as string;
-            return String.IsNullOrEmpty(tag) || !_dicIdTagToRepeatButton.ContainsKey(tag);
+            return tag != null || value == null;
         }
         /// <summary>
         /// remove tag
