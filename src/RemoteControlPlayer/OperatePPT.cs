@@ -49,10 +49,11 @@ namespace RemoteControlPlayer
             catch (Exception err)
             {
                 // On any failure, quit the half-started instance and clear objApp, so a later
-                // PPTOpen can try again.
+                // PPTOpen can try again, then pass the error on to the caller.
                 if (objApp != null)
                     objApp.Quit();
                 objApp = null;
+                throw;
             }
         }
         /// <summary>
@@ -66,7 +67,17 @@ namespace RemoteControlPlayer
             Guid clsId = new Guid("91493441-5A91-11CF-8700-00AA0060263B");
             Type pptType = Marshal.GetTypeFromCLSID(clsId);
             objApp = (Microsoft.Office.Interop.PowerPoint.Application)Activator.CreateInstance(pptType);
-            objPresSet = objApp.Presentations.Open(filePath, Microsoft.Office.Core.MsoTriState.msoCTrue , Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
+            try
+            {
+                objPresSet = objApp.Presentations.Open(filePath, Microsoft.Office.Core.MsoTriState.msoCTrue , Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
+            }
+            catch (Exception)
+            {
+                // 文件打不开时退出 PowerPoint 并清空 objApp，之后还能再打开
+                objApp.Quit();
+                objApp = null;
+                throw;
+            }
             int intSlidesCount = objPresSet.Slides.Count;
 
             int[] slideIndexes = new int[intSlidesCount];

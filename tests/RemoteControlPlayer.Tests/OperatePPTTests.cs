@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace RemoteControlPlayer.Tests
@@ -5,10 +6,10 @@ namespace RemoteControlPlayer.Tests
     public class OperatePPTTests
     {
         [Fact]
-        public void WithoutPowerPointOpenLeavesNoSessionSoSlidesCannotMove()
+        public void WithoutPowerPointOpenFailsAndLeavesNoSessionSoSlidesCannotMove()
         {
             OperatePPT ppt = new OperatePPT();
-            ppt.PPTOpen("/tmp/show.pptx");
+            Assert.ThrowsAny<Exception>(() => ppt.PPTOpen("/tmp/show.pptx"));
 
             Assert.False(ppt.NextSlide());
             Assert.False(ppt.PreviousSlide());
