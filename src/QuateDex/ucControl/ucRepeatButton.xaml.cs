@@ -195,7 +195,6 @@ namespace QuateDex.ucControl
         {
             ucRepeatButton obj = (ucRepeatButton)d;
             bool newV = (bool)e.NewValue;
-            bool oldV = (bool)e.OldValue;
             if (newV)
             {
                 obj.textBlock.ContextMenu = null;
@@ -760,7 +759,7 @@ namespace QuateDex.ucControl
             {
                 if (DicIdTagToRepeatButton.ContainsKey(tag))
                 {
-                    if (DicIdTagToRepeatButton[tag] != (ucRepeatButton)obj)
+                    if (DicIdTagToRepeatButton[tag] != obj)
                     {
                         tag = null;
                     }
@@ -957,8 +956,7 @@ namespace QuateDex.ucControl
         /// </summary>
         public bool SetCurrentState(int delay = 0)
         {
-            bool result = true;
-            return result;
+            return true;
         }
         #endregion
 
